@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class generic : MonoBehaviour {
+
+	public int intValue;
+	public GameObject theGameObject;
+
+}
