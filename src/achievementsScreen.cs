@@ -119,7 +119,7 @@ public class achievementsScreen : MonoBehaviour
 		if(achievementCountStart < 6)
 		{
 		
-			if(action == coreLogic.achievementType.login)
+			if(action == coreLogic.achievementType.drive)
 			{
 				if(theUserData.theList[0].items[0] == 0)
 				{
