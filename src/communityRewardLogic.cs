@@ -205,7 +205,7 @@ public class communityRewardLogic : MonoBehaviour
 	public void selectionMade(int feedID)
 	{
 		AudioController.Play("click");
-		// Checks theUser.isPremium, not parentLink.isPremium as showRewards does.
+		// parentLink.isPremium, which showRewards checks, follows theUser.isPremium.
 		if(!parentLink.theUser.isPremium)
 		{
 			parentLink.showPremiumMembershipMessage();

@@ -173,6 +173,7 @@ public class coreLogic : MonoBehaviour
     void manageUserChanges(playerObject theUpdate)
     {
         theUser = theUpdate;
+        isPremium = theUser.isPremium;
 
         theUser.checkAchievementObject();
         loadProfilesImages();
@@ -221,8 +222,8 @@ public class coreLogic : MonoBehaviour
         if (PlayerPrefs.HasKey("user"))
         {
             playerObject user = JsonConvert.DeserializeObject<baseReturnPlayerObject>(PlayerPrefs.GetString("user")).user;
-            showMenuFromLogin();
             manageUserChanges(user);
+            showMenuFromLogin();
         }
         else
         {
@@ -574,14 +575,14 @@ public class coreLogic : MonoBehaviour
 
         resultPointsLabel.text = currentSessionPoints.ToString();
 
-        if (currentPoints > 1)
+        if (currentSessionPoints > 1)
         {
             updateAchivement(achievementType.drive);
         }
 
-        if (currentPoints > 99)
+        if (currentSessionPoints > 99)
         {
-            updateAchivement(achievementType.score, currentPoints);
+            updateAchivement(achievementType.score, currentSessionPoints);
 
         }
         showResultScreen();
