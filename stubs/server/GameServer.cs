@@ -12,7 +12,6 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.AspNetCore.Http;
-using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Primitives;
@@ -114,12 +113,6 @@ public partial class GameServer
                 await upload.CopyToAsync(bytes);
                 file = bytes.ToArray();
             }
-        }
-        else
-        {
-            // A body sent with another content type is read as url-encoded fields.
-            string body = await new StreamReader(ctx.Request.Body).ReadToEndAsync();
-            foreach (KeyValuePair<string, StringValues> pair in QueryHelpers.ParseQuery(body)) fields[pair.Key] = pair.Value;
         }
 
         Request req = new Request { Fields = fields, File = file, Base = ctx.Request.Scheme + "://" + ctx.Request.Host };
