@@ -3,6 +3,7 @@
 // the photo picker gives the file the host named, and the address book reads contacts.json
 // from the data folder.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -81,6 +82,7 @@ namespace VoxelBusters.NativePlugins
 		public static event RestorePurchasesCompletion DidFinishRestoringPurchasesEvent;
 
 		bool payNext;
+		HashSet<string> purchased = new HashSet<string>();
 
 		// For tests only: the next purchase is paid.
 		public void PayNextPurchaseForTest()
@@ -93,9 +95,16 @@ namespace VoxelBusters.NativePlugins
 			if (DidFinishRequestForBillingProductsEvent != null) DidFinishRequestForBillingProductsEvent(products, null);
 		}
 
+		internal void Reset()
+		{
+			payNext = false;
+			purchased.Clear();
+		}
+
+		// Only a purchase a test paid for counts.
 		public bool IsProductPurchased(string productIdentifier)
 		{
-			return false;
+			return purchased.Contains(productIdentifier);
 		}
 
 		// There is no store: a purchase is not paid.
@@ -108,6 +117,7 @@ namespace VoxelBusters.NativePlugins
 			transaction.TransactionState = payNext ? eBillingTransactionState.PURCHASED : eBillingTransactionState.FAILED;
 			transaction.VerificationState = payNext ? eBillingTransactionVerificationState.SUCCESS : eBillingTransactionVerificationState.FAILED;
 			transaction.Error = payNext ? null : "The purchase was not paid.";
+			if (payNext) purchased.Add(product.ProductIdentifier);
 			payNext = false;
 			if (DidFinishProductPurchaseEvent != null) DidFinishProductPurchaseEvent(transaction);
 		}
