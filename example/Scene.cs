@@ -29,9 +29,9 @@ public static class Scene
 
 		communityRewardLogic rewards = menu.theViewContainers[2].AddComponent<communityRewardLogic>();
 		GameObject settings = menu.theViewContainers[3];
+		sliderScreen slider = settings.AddComponent<sliderScreen>();
 		accountDetails account = settings.AddComponent<accountDetails>();
 		accountLogic accountPremium = settings.AddComponent<accountLogic>();
-		sliderScreen slider = settings.AddComponent<sliderScreen>();
 		slider.screen = Replace(slider.screen, account.theDetailScreenContainer);
 		contestDetails contests = menu.theViewContainers[4].AddComponent<contestDetails>();
 		drivingHistoryScreen history = menu.theViewContainers[5].AddComponent<drivingHistoryScreen>();
@@ -40,6 +40,7 @@ public static class Scene
 
 		core.friendlyContestWindow.AddComponent<friendlyContest>();
 		core.errorScreen.AddComponent<errorScreenCenter>();
+		core.alertMode.SetActive(false);
 
 		core.viewLogin = loginLogic;
 		core.viewMenu = menu;

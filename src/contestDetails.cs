@@ -15,7 +15,7 @@ public class contestDetails : MonoBehaviour {
 	public GameObject ContestScroller;
 	public GameObject ContestScrollerDetail;
 	public GameObject addFriendButton;
-	private List<friendObject> contestListFriends;
+	private List<friendObject> contestListFriends = new List<friendObject> ();
 	public UILabel daysInContest;
 	private int daysInContestValue;
 	public UIInput descriptionForContestNew;

@@ -109,7 +109,7 @@ public class coreLogic : MonoBehaviour
     {
         aRSSI = new List<int>();
         stats = new List<int>();
-        statsCurrent = new List<int>();
+        statsCurrent = new List<int>(new int[6]);
         viewLogin.gameObject.SetActive(false);
         viewMenu.gameObject.SetActive(false);
         viewMenu.gameObject.transform.GetComponent<UIPanel>().alpha = 0;
