@@ -15,7 +15,7 @@ public static class Program
 {
 	public const float FrameTime = 0.05f;
 
-	static HashSet<GameObject> shown = new HashSet<GameObject>();
+	static Dictionary<GameObject, string> shown = new Dictionary<GameObject, string>();
 	static Dictionary<string, bool> changes = new Dictionary<string, bool>();
 	static Dictionary<UILabel, string> labels = new Dictionary<UILabel, string>();
 	static List<string> sounds = new List<string>();
@@ -58,22 +58,21 @@ public static class Program
 	static void Frame()
 	{
 		Engine.RunFrame(FrameTime);
-		HashSet<GameObject> now = new HashSet<GameObject>(Engine.Objects.Where(o => o.activeInHierarchy));
-		foreach (GameObject o in now.Where(o => !shown.Contains(o) && !NewWith(o, now, shown))) Change(o, true);
-		foreach (GameObject o in shown.Where(o => !now.Contains(o) && !NewWith(o, shown, now))) Change(o, false);
+		Dictionary<GameObject, string> now = Engine.Objects.Where(o => o.activeInHierarchy).ToDictionary(o => o, PathOf);
+		foreach (GameObject o in now.Keys.Where(o => !shown.ContainsKey(o) && !NewWith(o, now, shown))) Change(now[o], true);
+		foreach (GameObject o in shown.Keys.Where(o => !now.ContainsKey(o) && !NewWith(o, shown, now))) Change(shown[o], false);
 		shown = now;
 	}
 
 	// An object that comes or goes with its parent is not named on its own.
-	static bool NewWith(GameObject o, HashSet<GameObject> current, HashSet<GameObject> before)
+	static bool NewWith(GameObject o, Dictionary<GameObject, string> current, Dictionary<GameObject, string> before)
 	{
 		Transform parent = o.transform.parent;
-		return parent != null && current.Contains(parent.gameObject) && !before.Contains(parent.gameObject);
+		return parent != null && current.ContainsKey(parent.gameObject) && !before.ContainsKey(parent.gameObject);
 	}
 
-	static void Change(GameObject o, bool show)
+	static void Change(string path, bool show)
 	{
-		string path = PathOf(o);
 		bool earlier;
 		if (changes.TryGetValue(path, out earlier) && earlier != show) changes.Remove(path);
 		else changes[path] = show;

@@ -33,6 +33,8 @@ public static class Scene
 		accountDetails account = settings.AddComponent<accountDetails>();
 		accountLogic accountPremium = settings.AddComponent<accountLogic>();
 		slider.screen = Replace(slider.screen, account.theDetailScreenContainer);
+		// The contacts list is its own scroll view on the add-friend screen, not the SETTINGS view it would be filled with.
+		account.scrollerViewContacts = Child(account.addFriendScreen, "contacts").AddComponent<UIScrollView>();
 		contestDetails contests = menu.theViewContainers[4].AddComponent<contestDetails>();
 		drivingHistoryScreen history = menu.theViewContainers[5].AddComponent<drivingHistoryScreen>();
 		achievementsScreen achievements = menu.theViewContainers[6].AddComponent<achievementsScreen>();
@@ -66,6 +68,10 @@ public static class Scene
 		history.good = Badge(history.gameObject, "good");
 		history.warning = Badge(history.gameObject, "warning");
 		history.bad = Badge(history.gameObject, "bad");
+		foreach (string name in new[] { "BADGE", "BADGE_NEG", "BADGE_SKIP" })
+		{
+			Badge(contests.RankObject, name);
+		}
 
 		for (int i = 1; i <= 4; i++)
 		{
