@@ -149,7 +149,6 @@ public class TweenAlpha : Behaviour
 	public void ResetToBeginning() { Apply(from); }
 	public void Play() { Apply(to); }
 	public void PlayForward() { Apply(to); }
-	public void PlayReverse() { Apply(from); }
 }
 
 public class TweenPosition : Behaviour
