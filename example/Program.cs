@@ -16,7 +16,8 @@ public static class Program
 	public const float FrameTime = 0.05f;
 
 	static Dictionary<GameObject, string> shown = new Dictionary<GameObject, string>();
-	static Dictionary<string, bool> changes = new Dictionary<string, bool>();
+	static HashSet<GameObject> activated = new HashSet<GameObject>();
+	static Dictionary<string, int> changes = new Dictionary<string, int>();
 	static Dictionary<UILabel, string> labels = new Dictionary<UILabel, string>();
 	static List<string> sounds = new List<string>();
 	static int errorsPrinted;
@@ -27,6 +28,7 @@ public static class Program
 		Application.persistentDataPath = Path.GetFullPath(args.Length > 0 ? args[0] : "appdata");
 		Directory.CreateDirectory(Application.persistentDataPath);
 		AudioController.Played += name => sounds.Add(name);
+		Engine.Activated += o => activated.Add(o);
 		Scene.Build();
 		Settle();
 		Print();
@@ -59,23 +61,25 @@ public static class Program
 	{
 		Engine.RunFrame(FrameTime);
 		Dictionary<GameObject, string> now = Engine.Objects.Where(o => o.activeInHierarchy).ToDictionary(o => o, PathOf);
-		foreach (GameObject o in now.Keys.Where(o => !shown.ContainsKey(o) && !NewWith(o, now, shown))) Change(now[o], true);
+		foreach (GameObject o in now.Keys.Where(o => !shown.ContainsKey(o) && (!NewWith(o, now, shown) || activated.Contains(o)))) Change(now[o], true);
 		foreach (GameObject o in shown.Keys.Where(o => !now.ContainsKey(o) && !NewWith(o, shown, now))) Change(shown[o], false);
 		shown = now;
+		activated.Clear();
 	}
 
-	// An object that comes or goes with its parent is not named on its own.
+	// An object that comes or goes with its parent is not named on its own, unless the app showed it.
 	static bool NewWith(GameObject o, Dictionary<GameObject, string> current, Dictionary<GameObject, string> before)
 	{
 		Transform parent = o.transform.parent;
 		return parent != null && current.ContainsKey(parent.gameObject) && !before.ContainsKey(parent.gameObject);
 	}
 
+	// Objects shown and hidden under one path cancel out.
 	static void Change(string path, bool show)
 	{
-		bool earlier;
-		if (changes.TryGetValue(path, out earlier) && earlier != show) changes.Remove(path);
-		else changes[path] = show;
+		int earlier;
+		changes.TryGetValue(path, out earlier);
+		changes[path] = earlier + (show ? 1 : -1);
 	}
 
 	public static string PathOf(GameObject o)
@@ -85,7 +89,7 @@ public static class Program
 
 	static void Print()
 	{
-		foreach (KeyValuePair<string, bool> change in changes) Console.WriteLine((change.Value ? "+" : "-") + change.Key);
+		foreach (KeyValuePair<string, int> change in changes.Where(c => c.Value != 0)) Console.WriteLine((change.Value > 0 ? "+" : "-") + change.Key);
 		changes.Clear();
 		foreach (GameObject o in Engine.Objects.Where(o => o.activeInHierarchy))
 		{
