@@ -1,32 +1,35 @@
-// Stand-in for the audio kit's AudioController: no sound is made. It keeps which sounds are
-// playing, and tells the host of each Play.
+// Stand-in for the audio kit's AudioController: no sound is made. Every sound is taken as a clip
+// one second long: Play marks it as playing for one second of frame time, or until Stop comes
+// first. It tells the host of each Play.
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 public static class AudioController
 {
-	static HashSet<string> playing = new HashSet<string>();
+	static Dictionary<string, float> playingUntil = new Dictionary<string, float>();
 
 	public static event Action<string> Played;
 
 	public static void Play(string name)
 	{
-		playing.Add(name);
+		playingUntil[name] = Time.time + 1f;
 		if (Played != null) Played(name);
 	}
 
 	public static void Stop(string name)
 	{
-		playing.Remove(name);
+		playingUntil.Remove(name);
 	}
 
 	internal static void Reset()
 	{
-		playing.Clear();
+		playingUntil.Clear();
 	}
 
 	public static bool IsPlaying(string name)
 	{
-		return playing.Contains(name);
+		float until;
+		return playingUntil.TryGetValue(name, out until) && Time.time < until;
 	}
 }
