@@ -24,9 +24,9 @@ public static class Program
 
 	public static void Main(string[] args)
 	{
-		serverObjects.SERVERADDRESS = GameServer.Start("http://127.0.0.1:0") + "/api/";
 		Application.persistentDataPath = Path.GetFullPath(args.Length > 0 ? args[0] : "appdata");
 		Directory.CreateDirectory(Application.persistentDataPath);
+		serverObjects.SERVERADDRESS = GameServer.Start("http://127.0.0.1:0", Application.persistentDataPath) + "/api/";
 		AudioController.Played += name => sounds.Add(name);
 		Engine.Activated += o => activated.Add(o);
 		Scene.Build();

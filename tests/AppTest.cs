@@ -27,7 +27,7 @@ public abstract class AppTest : IDisposable
 		MediaLibrary.PickedFile = null;
 		Directory.CreateDirectory(DataDir);
 		Application.persistentDataPath = DataDir;
-		Server = GameServer.Start("http://127.0.0.1:0");
+		Server = GameServer.Start("http://127.0.0.1:0", DataDir);
 		serverObjects.SERVERADDRESS = Server + "/api/";
 		AudioController.Played += Sounds.Add;
 	}

@@ -119,7 +119,7 @@ public partial class GameServer
         if (req.File == null || req.File.Length == 0) throw new Refusal("Missing field: file.");
         string name = "u" + user.Id + "_" + nextImage++ + ".jpg"; // a new name each time, so no cache serves the old one
         images[name] = req.File;
-        user.Image = req.Base + "/images/" + name;
+        user.Image = name;
         return Reply(user, "Profile picture updated.");
     }
 

@@ -15,7 +15,7 @@ public partial class GameServer
         List<Contest> active = mine.Where(c => c.EndDate >= DateTime.Today).ToList();
         return new playerObject
         {
-            id = u.Id, email = u.Email, fullName = u.FullName, phone = u.Phone, image = u.Image,
+            id = u.Id, email = u.Email, fullName = u.FullName, phone = u.Phone, image = Picture(u),
             sessions = u.Sessions, skipped = u.Skipped, success = u.Success, failed = u.Failed, score = u.Score,
             premium = u.Premium, family = u.Family, achievement = u.Achievement, achievementPoints = u.AchievementPoints,
             option1 = u.Options[1], option2 = u.Options[2], option3 = u.Options[3],
@@ -30,8 +30,11 @@ public partial class GameServer
         };
     }
 
-    static friendObject Friend(User u, int accountability) => new friendObject
-        { id = u.Id, email = u.Email, fullName = u.FullName, phone = u.Phone, image = u.Image, status = 1, accountability = accountability };
+    friendObject Friend(User u, int accountability) => new friendObject
+        { id = u.Id, email = u.Email, fullName = u.FullName, phone = u.Phone, image = Picture(u), status = 1, accountability = accountability };
+
+    // Built with the address the server runs on now.
+    string Picture(User u) => u.Image == "" ? "" : address + "/images/" + u.Image;
 
     // Index 0 is this month, then the 5 months before it.
     List<historyData> History(User u, int contestCount)
@@ -89,7 +92,7 @@ public partial class GameServer
         drivingHistoryStats s = Stats(Ended(u.Id, c.Start, c.EndDate.AddDays(1)));
         return new contestMembers
         {
-            id = u.Id, accepted = c.Accepted[u.Id], email = u.Email, fullName = u.FullName, phone = u.Phone, image = u.Image,
+            id = u.Id, accepted = c.Accepted[u.Id], email = u.Email, fullName = u.FullName, phone = u.Phone, image = Picture(u),
             points = s.points, score = s.score, icon_good = s.icon_good, icon_bad = s.icon_bad, icon_warning = s.icon_warning,
             sessions = s.sessions, driveMinutes = s.driveMinutes, maxSpeed = s.maxSpeed, safePercent = s.safePercent,
         };

@@ -1,5 +1,5 @@
 // Stand-in for the game's web server (api/index.php and images/); it is not the real server.
-// Plain and in memory: every Start() runs a fresh Kestrel server with its own empty state.
+// Plain: every Start() runs a Kestrel server that keeps its state in server.json in the data folder.
 // The actions live in GameServer.Actions.cs, the reply objects are built in GameServer.Replies.cs.
 using System;
 using System.Collections.Generic;
@@ -17,16 +17,20 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Primitives;
 using Newtonsoft.Json;
 
+[JsonObject(MemberSerialization.OptIn)]
 public partial class GameServer
 {
     // A 1x1 white PNG, served for every reward picture.
     static readonly byte[] BlankPng = Convert.FromBase64String(
         "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4//8/AAX+Av4N70a4AAAAAElFTkSuQmCC");
 
-    /// <summary>Starts a fresh server (e.g. on "http://127.0.0.1:0") and returns its base address.</summary>
-    public static string Start(string address)
+    /// <summary>Starts a server (e.g. on "http://127.0.0.1:0") with the state saved in dataFolder, and returns its base address.</summary>
+    public static string Start(string address, string dataFolder)
     {
         GameServer server = new GameServer();
+        server.statePath = Path.Combine(dataFolder, "server.json");
+        if (File.Exists(server.statePath)) JsonConvert.PopulateObject(File.ReadAllText(server.statePath), server);
+        server.saved = JsonConvert.SerializeObject(server);
         WebApplicationBuilder builder = WebApplication.CreateEmptyBuilder(new WebApplicationOptions());
         builder.Logging.ClearProviders();
         builder.WebHost.UseKestrelCore();
@@ -37,8 +41,8 @@ public partial class GameServer
         app.MapPost("/api/index.php", server.HandleApi);
         app.MapGet("/images/{file}", server.HandleImage);
         app.StartAsync().GetAwaiter().GetResult();
-        string bound = app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
-        return bound.TrimEnd('/');
+        server.address = app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First().TrimEnd('/');
+        return server.address;
     }
 
     // ---------------------------------------------------------------- state
@@ -46,7 +50,7 @@ public partial class GameServer
     class User
     {
         public int Id, Sessions, Skipped, Success, Failed, Score, Premium, Family, AchievementPoints;
-        public string Email, FullName, Phone, Password, Image = "", Achievement;
+        public string Email, FullName, Phone, Password, Image = "", Achievement; // Image: a file name under images/
         public int[] Options = new int[7]; // option1..option6 at index 1..6
         public List<invitedPerson> Invited = new List<invitedPerson>();
         public Dictionary<int, int> Friends = new Dictionary<int, int>(); // friend id -> accountability on this side
@@ -83,12 +87,13 @@ public partial class GameServer
     }
 
     readonly object gate = new object();
-    readonly Dictionary<int, User> users = new Dictionary<int, User>();
-    readonly Dictionary<int, Session> sessions = new Dictionary<int, Session>();
-    readonly Dictionary<int, Contest> contests = new Dictionary<int, Contest>();
-    readonly Dictionary<string, byte[]> images = new Dictionary<string, byte[]>();
+    [JsonProperty] readonly Dictionary<int, User> users = new Dictionary<int, User>();
+    [JsonProperty] readonly Dictionary<int, Session> sessions = new Dictionary<int, Session>();
+    [JsonProperty] readonly Dictionary<int, Contest> contests = new Dictionary<int, Contest>();
+    [JsonProperty] readonly Dictionary<string, byte[]> images = new Dictionary<string, byte[]>();
     readonly List<rewardObject> rewards;
-    int nextUser = 1, nextSession = 1, nextContest = 1, nextImage = 1;
+    [JsonProperty] int nextUser = 1, nextSession = 1, nextContest = 1, nextImage = 1;
+    string statePath, saved, address;
 
     GameServer()
     {
@@ -121,6 +126,8 @@ public partial class GameServer
         {
             try { reply = Dispatch(req); }
             catch (Refusal refusal) { reply = new baseReturnObject { result = 0, message = refusal.Message }; }
+            string state = JsonConvert.SerializeObject(this);
+            if (state != saved) File.WriteAllText(statePath, saved = state);
         }
         ctx.Response.ContentType = "application/json";
         await ctx.Response.WriteAsync(JsonConvert.SerializeObject(reply));
