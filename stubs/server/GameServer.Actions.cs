@@ -32,7 +32,7 @@ public partial class GameServer
             case "removeFamilyMember": return RemoveFamily(req);
             case "newContest": return NewContest(req);
             case "contestAccept": return AcceptContest(req);
-            case "getActiveReward": return Rewards(PremiumUserOf(req), req, "Rewards loaded.");
+            case "getActiveReward": return Rewards(PremiumUserOf(req), "Rewards loaded.");
             case "joinActiveReward": return JoinReward(req);
             default: throw new Refusal("Unknown request: " + action);
         }
@@ -301,6 +301,6 @@ public partial class GameServer
         rewardObject reward = rewards.FirstOrDefault(r => r.id == req.Int("rewardID"));
         if (reward == null) throw new Refusal("Unknown reward.");
         user.JoinedRewards.Add(reward.id);
-        return Rewards(user, req, "You joined " + reward.title + ".");
+        return Rewards(user, "You joined " + reward.title + ".");
     }
 }

@@ -98,12 +98,12 @@ public partial class GameServer
         };
     }
 
-    monthlyRewards Rewards(User user, Request req, string message) => new monthlyRewards
+    monthlyRewards Rewards(User user, string message) => new monthlyRewards
     {
         result = 1, message = message, isReward = 1,
         reward = rewards.Select(r => new rewardObject
         {
-            id = r.id, title = r.title, shortDetail = r.shortDetail, details = r.details, image = req.Base + "/images/" + r.image,
+            id = r.id, title = r.title, shortDetail = r.shortDetail, details = r.details, image = address + "/images/" + r.image,
             isactive = r.isactive, open = r.open, startDate = r.startDate, endDate = r.endDate, legal = r.legal,
             joined = user.JoinedRewards.Contains(r.id) ? 1 : 0,
         }).ToList(),

@@ -120,7 +120,7 @@ public partial class GameServer
             }
         }
 
-        Request req = new Request { Fields = fields, File = file, Base = ctx.Request.Scheme + "://" + ctx.Request.Host };
+        Request req = new Request { Fields = fields, File = file };
         object reply;
         lock (gate)
         {
@@ -166,7 +166,6 @@ public partial class GameServer
     {
         public Dictionary<string, StringValues> Fields;
         public byte[] File;
-        public string Base;
 
         public bool Has(string name) => Fields.ContainsKey(name);
 
