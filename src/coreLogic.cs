@@ -1477,7 +1477,7 @@ public class coreLogic : MonoBehaviour
 
                     if (flagAction)
                     {
-                        motionPoints -= earningPoints - 3;
+                        motionPoints -= earningPoints + 3;
                         earningPoints = -3;
                     }
                     List<objectFields> fieldsData = new List<objectFields>();

@@ -8,7 +8,7 @@ public class serverObjects
 	public static string VERSIONID = "0.1";
 
 	public static string APIKEY = "YOUR_API_KEY";
-	public static string SERVERADDRESS = "http://api-host.example/api/";
+	public static string SERVERADDRESS = "https://api-host.example/api/";
 	public string serialized;
 
 	public delegate void MyDelegateSuccess(string serverJson);
@@ -98,10 +98,23 @@ public class serverObjects
 			Debug.Log (serialized);
 
 			//check for the result
-			var resultObject = Newtonsoft.Json.JsonConvert.DeserializeObject<baseReturnObject>(serialized);
+			baseReturnObject resultObject = null;
+			try
+			{
+				resultObject = Newtonsoft.Json.JsonConvert.DeserializeObject<baseReturnObject>(serialized);
+			}
+			catch(Newtonsoft.Json.JsonException)
+			{
+			}
 
+			//not an answer from the server, such as an error page
+			if(resultObject == null)
+			{
+				if(onTimeOut != null)
+					onTimeOut();
+			}
 			//fail
-			if(resultObject.result == 0)
+			else if(resultObject.result == 0)
 			{
 				if(onFail != null)
 					onFail(serialized);

@@ -85,13 +85,16 @@ public class DriveTests : AppTest
 		Assert.True(Core.activeMode.activeSelf);
 		Assert.DoesNotContain("DANGER", Sounds);
 		BluetoothLEHardwareInterface.BeaconRSSI = null;
-		Program.Wait(3);
+		Program.Wait(5);
 		Assert.Contains("DANGER", Sounds);
 		Assert.True(Core.alertMode.activeSelf);
 		BluetoothLEHardwareInterface.BeaconRSSI = -60;
 		Settle();
 		Assert.False(Core.alertMode.activeSelf);
 		Assert.False(AudioController.IsPlaying("DANGER"));
+		// The five-second post flagged the violation: the points earned so far and 3 more are lost.
+		Tap("CODE.TESTMODEENDSESSION");
+		Assert.InRange(int.Parse(Core.resultPointsLabel.text), -3, -1);
 	}
 
 	[Fact]

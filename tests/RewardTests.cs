@@ -40,6 +40,9 @@ public class RewardTests : AppTest
 		Assert.Equal(new[] { "Safe Driver Gift Card", "Free Car Wash" }, rows.Select(r => r.transform.FindChild("title").GetComponent<UILabel>().text));
 		Assert.Equal(cached, Picture(rows[0].GetComponent<imageLoader>().theImage));
 		Assert.NotEmpty(Picture(rows[1].GetComponent<imageLoader>().theImage));
+		rows[0].GetComponent<imageLoader>().loadImage(Server + "/images/gone.png");
+		Settle();
+		Assert.False(File.Exists(Path.Combine(DataDir, "gone.png")));
 
 		File.Delete(Path.Combine(DataDir, "reward2.png"));
 		Click("rewardObjectPrefab(Clone)", 1);
@@ -82,7 +85,7 @@ public class RewardTests : AppTest
 	}
 
 	[Fact]
-	public void RefusedOrUnreachableServerShowsTheConnectMessage()
+	public void RefusedUnreachableOrNonJsonReplyShowsTheConnectMessage()
 	{
 		StartAs(NewUser("ann@example.com", "Ann Lee"));
 		Tap("CODE.premiumPurchase");
@@ -92,6 +95,13 @@ public class RewardTests : AppTest
 
 		Tap("CODE.hideErrorMessage");
 		serverObjects.SERVERADDRESS = "http://127.0.0.1:9/api/";
+		Tap("MAINMENU.showRewardsScreen");
+		Assert.True(Core.errorScreen.activeSelf);
+		Assert.StartsWith("Unable to connect to 10-2 server.", Core.errorMessage.text);
+
+		Tap("CODE.hideErrorMessage");
+		File.WriteAllText(Path.Combine(DataDir, "index.php"), "<html>Service Unavailable</html>");
+		serverObjects.SERVERADDRESS = "file://" + DataDir + "/";
 		Tap("MAINMENU.showRewardsScreen");
 		Assert.True(Core.errorScreen.activeSelf);
 		Assert.StartsWith("Unable to connect to 10-2 server.", Core.errorMessage.text);
