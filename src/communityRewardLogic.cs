@@ -118,9 +118,9 @@ public class communityRewardLogic : MonoBehaviour
 	{
 		baseReturnObject aa = JsonConvert.DeserializeObject<baseReturnObject>(dataFromServer);		
 		
-		// The parsed reply is not used and the spinner stays on. Every failure shows the same
-		// message.
+		// The parsed reply is not used. Every failure shows the same message.
 		parentLink.showErrorMessage("Unable to connect to 10-2 server.  Please make sure WIFI/3G/4F is turned on.");
+		waitingScreen.SetActive(false);
 	}
 	//***********************************************************
 	// timeOut
@@ -129,6 +129,7 @@ public class communityRewardLogic : MonoBehaviour
 	{
 		
 		parentLink.showErrorMessage("Unable to connect to 10-2 server.  Please make sure WIFI/3G/4F is turned on.");
+		waitingScreen.SetActive(false);
 	}
 	//***********************************************************
 	// server Success
@@ -236,8 +237,7 @@ public class communityRewardLogic : MonoBehaviour
 		detailLegal.text = theReward.legal;
 		detailDetails.text = theReward.details;
 		
-		// startImageLoad reads these shared fields, so they are set right before it starts. A new
-		// load started while one is still running replaces the target.
+		// startImageLoad reads these shared fields when it starts, so they are set right before.
 		imagelocationActive = theReward.image;
 		imageSpinnerActive = detailImageLoading;
 		imageActive = detailImage;
@@ -295,6 +295,9 @@ public class communityRewardLogic : MonoBehaviour
 	//***********************************************************
 	IEnumerator startImageLoad()
 	{
+		string location = imagelocationActive;
+		GameObject spinner = imageSpinnerActive;
+		UITexture image = imageActive;
 		imageSpinnerActive.SetActive(true);
 		imageActive.gameObject.SetActive(false);		
 		
@@ -311,23 +314,26 @@ public class communityRewardLogic : MonoBehaviour
 		
 		yield return download;
 		
-		// Not in the local cache, so it is downloaded and the raw bytes are stored for later
-		// visits.
+		// Not in the local cache, so it is downloaded, and the raw bytes of a good download are
+		// stored for later visits.
 		if (download == null || download.text == string.Empty || download.error != null) 
 		{
-			WWW www = new WWW(imagelocationActive);
+			WWW www = new WWW(location);
 			yield return www;
-			imageActive.mainTexture = www.texture;
-			string filename = Application.persistentDataPath + "/"+fileNameImage;
-			File.WriteAllBytes(filename, www.bytes);				
+			image.mainTexture = www.texture;
+			if(www.error == null)
+			{
+				string filename = Application.persistentDataPath + "/"+fileNameImage;
+				File.WriteAllBytes(filename, www.bytes);				
+			}
 		}
 		else
 		{
-			imageActive.mainTexture = download.texture;
+			image.mainTexture = download.texture;
 		}
 		
-		imageSpinnerActive.SetActive(false);
-		imageActive.gameObject.SetActive(true);			
+		spinner.SetActive(false);
+		image.gameObject.SetActive(true);			
 	}
 	
 	//***********************************************************

@@ -30,6 +30,7 @@ public class imageLoader : MonoBehaviour
 	private IEnumerator startImageLoad ()
 	{
 		//check if this image is saved locally
+		string location = imageLocation;
 		int position = imageLocation.LastIndexOf('/');
 		string fileNameImage = imageLocation.Substring(position+1);;
 		string filePath = "file://" + Path.Combine(Application.persistentDataPath, fileNameImage);
@@ -43,13 +44,16 @@ public class imageLoader : MonoBehaviour
 		if (download == null || download.text == string.Empty || download.error != null) 
 		{
 			//it doesnt really exist
-			WWW www = new WWW (imageLocation);
+			WWW www = new WWW (location);
 			yield return www;
 
 			theImage.mainTexture = www.texture;
 
-			var filename = Application.persistentDataPath + "/" + fileNameImage;
-			System.IO.File.WriteAllBytes(filename, www.bytes);
+			if (www.error == null)
+			{
+				var filename = Application.persistentDataPath + "/" + fileNameImage;
+				System.IO.File.WriteAllBytes(filename, www.bytes);
+			}
 
 		} 
 		else 
