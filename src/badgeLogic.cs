@@ -30,9 +30,9 @@ public class badgeLogic : MonoBehaviour
 	// Update is called once per frame
 	void Update () 
 	{
-		countLabel.text = theCount.ToString();
+		countLabel.text = "x" + theCount.ToString();
 		
-		// Counts under 2 stay hidden unless showZero is set, matching setCountLabel.
+		// Counts under 2 stay hidden unless showZero is set; setCountLabel always hides them.
 		if(theCount < 2 && !showZero)
 		{
 			countLabel.text = string.Empty;

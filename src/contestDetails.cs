@@ -1,6 +1,7 @@
 using UnityEngine;
 using Newtonsoft.Json;
 using System.Collections.Generic;
+using System.Linq;
 
 public class contestDetails : MonoBehaviour {
 	public GameObject contestAdditionalDetailsScreen;
@@ -310,8 +311,8 @@ public class contestDetails : MonoBehaviour {
 					int ind2 = 1;
 					foreach(contestMembers cont2 in cont.theMembers) {
 						// Up to six member icons are shown, and the owner is skipped because the
-						// owner already has the main image. When ind2 reaches 7, all six slots
-						// were filled and "more" keeps its prefab state.
+						// owner already has the main image. With more than six other members,
+						// "more" keeps its prefab state.
 						if(cont2.id != cont.theOwner.id && ind2 < 7){
 							holder.transform.FindChild("ICON" + ind2).gameObject.SetActive(true);
 							if (cont2.image == null) {
@@ -324,9 +325,9 @@ public class contestDetails : MonoBehaviour {
 							ind2++;
 						}
 					}
-					// Fewer than six non-owner members means nothing overflowed, so the "more"
+					// Six or fewer non-owner members means nothing overflowed, so the "more"
 					// marker is hidden.
-					if(ind2 < 7){
+					if(cont.theMembers.Count(m => m.id != cont.theOwner.id) < 7){
 						holder.transform.FindChild ("more").gameObject.SetActive (false);
 					}
 					holder.transform.FindChild("addButton").gameObject.SetActive(false);
@@ -395,7 +396,7 @@ public class contestDetails : MonoBehaviour {
 							ind2++;
 						}
 					}
-					if(ind2 < 7){
+					if(cont.theMembers.Count(m => m.id != cont.theOwner.id) < 7){
 						holder.transform.FindChild ("more").gameObject.SetActive (false);
 					}
 					// Past contests never show the accept button, so the handler bound below is
