@@ -97,8 +97,6 @@ namespace DeadMosquito.AndroidGoodies
 
 }
 
-// MARKER: AudioPickSubItemMode enum
-
 public enum AudioPickSubItemMode
 {
 	/// <summary>
@@ -116,15 +114,11 @@ public enum AudioPickSubItemMode
 	RandomNotSameTwiceOddsEvens = 8
 }
 
-// MARKER: AudioSubItemType enum
-
 public enum AudioSubItemType
 {
 	Clip,
 	Item
 }
-
-// MARK: ISingletonMonoBehaviour interface
 
 internal interface ISingletonMonoBehaviour
 {
