@@ -66,7 +66,7 @@ public class achievementsScreen : MonoBehaviour
 		// share this value.
 		itemSize = theScroller.gameObject.transform.GetComponent<UIPanel>().GetViewSize().x;
 		
-		theWrapper.itemSize = (int)itemSize;;
+		theWrapper.itemSize = (int)itemSize;
 		
 		
 		// Opens on the second page; theItemsScreens needs at least two entries.

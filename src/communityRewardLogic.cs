@@ -189,8 +189,6 @@ public class communityRewardLogic : MonoBehaviour
 			// theRewards.
 			listRewardObject.transform.GetComponent<generic>().intValue = count;
 			listRewardObject.transform.GetComponent<imageLoader>().loadImage(reward.image);
-			var button = GetComponent<UIButton>();
-			
 			// Set replaces any earlier click handler, so a button fires only one selection.
 			EventDelegate.Set(listRewardObject.transform.GetComponent<UIButton>().onClick, new EventDelegate.Callback(()=>selectionMade(listRewardObject.transform.GetComponent<generic>().intValue)));				
 			

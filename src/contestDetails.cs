@@ -137,15 +137,12 @@ public class contestDetails : MonoBehaviour {
 		this.contestListFriends = new List<friendObject> ();
 		if (this.theParent.theUser.friends != null) {
 			foreach (friendObject friend in this.theParent.theUser.friends) {
-				friendObject tempfriend = friend;
-				// The lambda reads tempfriend, a per-iteration copy, so each search compares
-				// against the friend in this pass.
-				friendObject tempFriendInsideList = templist.Find (item => item.id == tempfriend.id);
+				friendObject tempFriendInsideList = templist.Find (item => item.id == friend.id);
 				if (tempFriendInsideList != null) {
 					Debug.Log ("active test:" + tempFriendInsideList.eventSelection + " : " + tempFriendInsideList.id );
-					tempfriend.eventSelection = tempFriendInsideList.eventSelection;	
+					friend.eventSelection = tempFriendInsideList.eventSelection;	
 				}
-				this.contestListFriends.Add (tempfriend);
+				this.contestListFriends.Add (friend);
 			}
 		}
 		// The prefab rows are rebuilt on the next Update, not immediately.
@@ -170,9 +167,9 @@ public class contestDetails : MonoBehaviour {
 				holder.transform.FindChild ("email Address").transform.GetComponent<UILabel> ().text = friend.email;
 				holder.transform.FindChild ("phone").transform.GetComponent<UILabel> ().text = friend.phone;
 				if (friend.image == null) {
-					holder.transform.FindChild ("IMAGE").gameObject.transform.GetComponent<UITexture> ().mainTexture = this.theParent.noimageicon as Texture;
+					holder.transform.FindChild ("IMAGE").gameObject.transform.GetComponent<UITexture> ().mainTexture = this.theParent.noimageicon;
 				} else if (friend.image == string.Empty) {
-					holder.transform.FindChild ("IMAGE").gameObject.transform.GetComponent<UITexture> ().mainTexture = this.theParent.noimageicon as Texture;
+					holder.transform.FindChild ("IMAGE").gameObject.transform.GetComponent<UITexture> ().mainTexture = this.theParent.noimageicon;
 				} else {
 					holder.transform.FindChild ("IMAGE").gameObject.transform.GetComponent<imageLoader> ().loadImage (friend.image);
 				}
@@ -296,9 +293,9 @@ public class contestDetails : MonoBehaviour {
 					holder.transform.FindChild ("details").transform.GetComponent<UILabel> ().text = cont.description;
 					holder.transform.FindChild ("days").transform.GetComponent<UILabel> ().text = cont.days + " days" ;
 					if (cont.theOwner.image == null) {
-						holder.transform.FindChild ("IMAGE").gameObject.transform.GetComponent<UITexture> ().mainTexture = this.theParent.noimageicon as Texture;
+						holder.transform.FindChild ("IMAGE").gameObject.transform.GetComponent<UITexture> ().mainTexture = this.theParent.noimageicon;
 					} else if (cont.theOwner.image == string.Empty) {
-						holder.transform.FindChild ("IMAGE").gameObject.transform.GetComponent<UITexture> ().mainTexture = this.theParent.noimageicon as Texture;
+						holder.transform.FindChild ("IMAGE").gameObject.transform.GetComponent<UITexture> ().mainTexture = this.theParent.noimageicon;
 					} else {
 						holder.transform.FindChild ("IMAGE").gameObject.transform.GetComponent<imageLoader> ().loadImage (cont.theOwner.image);
 					}
@@ -316,9 +313,9 @@ public class contestDetails : MonoBehaviour {
 						if(cont2.id != cont.theOwner.id && ind2 < 7){
 							holder.transform.FindChild("ICON" + ind2).gameObject.SetActive(true);
 							if (cont2.image == null) {
-								holder.transform.FindChild("ICON" + ind2).gameObject.transform.GetComponent<UITexture> ().mainTexture = this.theParent.noimageicon as Texture;
+								holder.transform.FindChild("ICON" + ind2).gameObject.transform.GetComponent<UITexture> ().mainTexture = this.theParent.noimageicon;
 							} else if (cont2.image == string.Empty) {
-								holder.transform.FindChild("ICON" + ind2).gameObject.transform.GetComponent<UITexture> ().mainTexture = this.theParent.noimageicon as Texture;
+								holder.transform.FindChild("ICON" + ind2).gameObject.transform.GetComponent<UITexture> ().mainTexture = this.theParent.noimageicon;
 							} else {
 								holder.transform.FindChild("ICON" + ind2).gameObject.transform.GetComponent<imageLoader> ().loadImage (cont2.image);
 							}
@@ -370,9 +367,9 @@ public class contestDetails : MonoBehaviour {
 					holder.transform.FindChild ("details").transform.GetComponent<UILabel> ().text = cont.description;
 					holder.transform.FindChild ("days").transform.GetComponent<UILabel> ().text = cont.days + " days" ;
 					if (cont.theOwner.image == null) {
-						holder.transform.FindChild ("IMAGE").gameObject.transform.GetComponent<UITexture> ().mainTexture = this.theParent.noimageicon as Texture;
+						holder.transform.FindChild ("IMAGE").gameObject.transform.GetComponent<UITexture> ().mainTexture = this.theParent.noimageicon;
 					} else if (cont.theOwner.image == string.Empty) {
-						holder.transform.FindChild ("IMAGE").gameObject.transform.GetComponent<UITexture> ().mainTexture = this.theParent.noimageicon as Texture;
+						holder.transform.FindChild ("IMAGE").gameObject.transform.GetComponent<UITexture> ().mainTexture = this.theParent.noimageicon;
 					} else {
 						holder.transform.FindChild ("IMAGE").gameObject.transform.GetComponent<imageLoader> ().loadImage (cont.theOwner.image);
 					}
@@ -387,9 +384,9 @@ public class contestDetails : MonoBehaviour {
 						if(cont2.id != cont.theOwner.id && ind2 < 7){
 							holder.transform.FindChild("ICON" + ind2).gameObject.SetActive(true);
 							if (cont2.image == null) {
-								holder.transform.FindChild("ICON" + ind2).gameObject.transform.GetComponent<UITexture> ().mainTexture = this.theParent.noimageicon as Texture;
+								holder.transform.FindChild("ICON" + ind2).gameObject.transform.GetComponent<UITexture> ().mainTexture = this.theParent.noimageicon;
 							} else if (cont2.image == string.Empty) {
-								holder.transform.FindChild("ICON" + ind2).gameObject.transform.GetComponent<UITexture> ().mainTexture = this.theParent.noimageicon as Texture;
+								holder.transform.FindChild("ICON" + ind2).gameObject.transform.GetComponent<UITexture> ().mainTexture = this.theParent.noimageicon;
 							} else {
 								holder.transform.FindChild("ICON" + ind2).gameObject.transform.GetComponent<imageLoader> ().loadImage (cont2.image);
 							}
@@ -465,9 +462,9 @@ public class contestDetails : MonoBehaviour {
 		this.theContestDetailsInfo.text = this.ActiveContestDisplay.description;
 		this.friendOnContestOwner.transform.FindChild ("USERNAME").transform.GetComponent<UILabel> ().text = this.ActiveContestDisplay.theOwner.fullName;
 		if (this.ActiveContestDisplay.theOwner.image == null) {
-			this.friendOnContestOwner.transform.FindChild ("IMAGE").gameObject.transform.GetComponent<UITexture> ().mainTexture = this.theParent.noimageicon as Texture;
+			this.friendOnContestOwner.transform.FindChild ("IMAGE").gameObject.transform.GetComponent<UITexture> ().mainTexture = this.theParent.noimageicon;
 		} else if (this.ActiveContestDisplay.theOwner.image == string.Empty) {
-			this.friendOnContestOwner.transform.FindChild ("IMAGE").gameObject.transform.GetComponent<UITexture> ().mainTexture = this.theParent.noimageicon as Texture;
+			this.friendOnContestOwner.transform.FindChild ("IMAGE").gameObject.transform.GetComponent<UITexture> ().mainTexture = this.theParent.noimageicon;
 		} else {
 			this.friendOnContestOwner.transform.FindChild ("IMAGE").gameObject.transform.GetComponent<imageLoader> ().loadImage (this.ActiveContestDisplay.theOwner.image);
 		}
@@ -484,9 +481,9 @@ public class contestDetails : MonoBehaviour {
 				holder.transform.localScale = new Vector3 (1, 1, 1);
 				holder.transform.FindChild ("USERNAME").transform.GetComponent<UILabel> ().text = cont2.fullName;
 				if (cont2.image == null) {
-					holder.transform.FindChild("ICON1").gameObject.transform.GetComponent<UITexture> ().mainTexture = this.theParent.noimageicon as Texture;
+					holder.transform.FindChild("ICON1").gameObject.transform.GetComponent<UITexture> ().mainTexture = this.theParent.noimageicon;
 				} else if (cont2.image == string.Empty) {
-					holder.transform.FindChild("ICON1").gameObject.transform.GetComponent<UITexture> ().mainTexture = this.theParent.noimageicon as Texture;
+					holder.transform.FindChild("ICON1").gameObject.transform.GetComponent<UITexture> ().mainTexture = this.theParent.noimageicon;
 				} else {
 					holder.transform.FindChild("ICON1").gameObject.transform.GetComponent<imageLoader> ().loadImage (cont2.image);
 				}
@@ -503,7 +500,7 @@ public class contestDetails : MonoBehaviour {
 				holder.transform.FindChild ("BADGE_SKIP").transform.GetComponent<badgeLogic> ().theCount = cont2.icon_warning;
 				holder.transform.FindChild ("BADGE_NEG").transform.GetComponent<badgeLogic> ().theCount = cont2.icon_bad;
 				holder.transform.FindChild ("BADGE").transform.GetComponent<badgeLogic> ().theCount = cont2.icon_good;
-				string hours = Mathf.Floor ((int)(cont2.driveMinutes / 60)).ToString ("00");
+				string hours = Mathf.Floor (cont2.driveMinutes / 60).ToString ("00");
 				string minutes = (cont2.driveMinutes % 60).ToString ("00");
 				// Converts minutes to zero-padded hours and minutes. For example, 135 minutes
 				// gives "02:15" and 1505 gives "25:05", so hours are never wrapped at 24.

@@ -32,7 +32,7 @@ public class imageLoader : MonoBehaviour
 		//check if this image is saved locally
 		string location = imageLocation;
 		int position = imageLocation.LastIndexOf('/');
-		string fileNameImage = imageLocation.Substring(position+1);;
+		string fileNameImage = imageLocation.Substring(position+1);
 		string filePath = "file://" + Path.Combine(Application.persistentDataPath, fileNameImage);
 
 		filePath = "file://" + Application.persistentDataPath + "/" + fileNameImage;
