@@ -137,16 +137,16 @@ public class cameraManager : MonoBehaviour
 	public void userFail(string dataFromServer)
 	{		
 		// Expects the failure body to be JSON holding a message.
-		baseReturnObject aa = JsonConvert.DeserializeObject<baseReturnObject>(dataFromServer);		
+		baseReturnObject theError = JsonConvert.DeserializeObject<baseReturnObject>(dataFromServer);		
 		
 		if(!initialMode)
 		{
-			theParent.showErrorMessage(aa.message);
+			theParent.showErrorMessage(theError.message);
 			theParent.waitingScreen.SetActive(false);
 		}
 		else
 		{
-			theLoginScreen.showErrorMessage(aa.message);
+			theLoginScreen.showErrorMessage(theError.message);
 			theLoginScreen.waitingScreen.SetActive(false);
 		}
 	}

@@ -116,7 +116,7 @@ public class communityRewardLogic : MonoBehaviour
 	//***********************************************************
 	public void loadFail(string dataFromServer)
 	{
-		baseReturnObject aa = JsonConvert.DeserializeObject<baseReturnObject>(dataFromServer);		
+		baseReturnObject theError = JsonConvert.DeserializeObject<baseReturnObject>(dataFromServer);		
 		
 		// The parsed reply is not used. Every failure shows the same message.
 		parentLink.showErrorMessage("Unable to connect to 10-2 server.  Please make sure WIFI/3G/4F is turned on.");

@@ -247,15 +247,15 @@ public class contestDetails : MonoBehaviour {
 			this.theParent.showErrorMessage("Please enter in a valid contest description");
 			return;
 		}
-		postMemberContestObject newnewContest = new postMemberContestObject ();
-		newnewContest.members = new List<simpleMemberObject> ();
+		postMemberContestObject newContest = new postMemberContestObject ();
+		newContest.members = new List<simpleMemberObject> ();
 		bool foundOneSelectedFriend = false;
 		// Only the ids of selected friends are sent. The owner is not added here.
 		foreach (friendObject friend in this.contestListFriends) {
 			if(friend.eventSelection){
-				simpleMemberObject newNew = new simpleMemberObject();
-				newNew.id = friend.id;
-				newnewContest.members.Add(newNew);
+				simpleMemberObject newMember = new simpleMemberObject();
+				newMember.id = friend.id;
+				newContest.members.Add(newMember);
 				foundOneSelectedFriend = true;
 			}
 		}
@@ -263,9 +263,9 @@ public class contestDetails : MonoBehaviour {
 			this.theParent.showErrorMessage("Please select at least one friend");
 			return;
 		}
-		Debug.Log (JsonConvert.SerializeObject (newnewContest));
+		Debug.Log (JsonConvert.SerializeObject (newContest));
 		// The member list is sent as a JSON string alongside the day count and the description.
-		this.theParent.postNewConteest (this.gameObject, this.daysInContestValue.ToString(), this.descriptionForContestNew.value, JsonConvert.SerializeObject (newnewContest));
+		this.theParent.postNewConteest (this.gameObject, this.daysInContestValue.ToString(), this.descriptionForContestNew.value, JsonConvert.SerializeObject (newContest));
 	}
 
 	public void refreshContestListings(){

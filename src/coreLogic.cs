@@ -1274,9 +1274,9 @@ public class coreLogic : MonoBehaviour
         Debug.Log("achievements");
         bool postUpdate = false;
         theUser.theAchievements = theAchievementsLogic.updateAchievement(theUser.theAchievements,actionID,score,out postUpdate);
-        baseReturnPlayerObject f = new baseReturnPlayerObject();
-        f.user = theUser;
-        PlayerPrefs.SetString("user", JsonConvert.SerializeObject(f));
+        baseReturnPlayerObject savedUser = new baseReturnPlayerObject();
+        savedUser.user = theUser;
+        PlayerPrefs.SetString("user", JsonConvert.SerializeObject(savedUser));
         PlayerPrefs.Save();
         if (postUpdate)
         {

@@ -172,20 +172,20 @@ public class loginScreen : MonoBehaviour {
 
 		List<objectFields> theData = new List<objectFields>();
 
-		objectFields aa = new objectFields ();
-		aa.name = "action";
-		aa.value = "login";
-		theData.Add (aa);
+		objectFields newFields = new objectFields ();
+		newFields.name = "action";
+		newFields.value = "login";
+		theData.Add (newFields);
 
-		aa = new objectFields ();
-		aa.name = "email";
-		aa.value = loginEmail.value;
-		theData.Add (aa);
+		newFields = new objectFields ();
+		newFields.name = "email";
+		newFields.value = loginEmail.value;
+		theData.Add (newFields);
 
-		aa = new objectFields ();
-		aa.name = "password";
-		aa.value = loginPass.value;
-		theData.Add (aa);
+		newFields = new objectFields ();
+		newFields.name = "password";
+		newFields.value = loginPass.value;
+		theData.Add (newFields);
 
 		ServerObject.onFail = userFail; 
 		ServerObject.onSuccess = userLoadSuccess;
@@ -207,30 +207,30 @@ public class loginScreen : MonoBehaviour {
 
 		List<objectFields> theData = new List<objectFields>();
 
-		objectFields aa = new objectFields ();
-		aa.name = "action";
-		aa.value = "newUser";
-		theData.Add (aa);
+		objectFields newFields = new objectFields ();
+		newFields.name = "action";
+		newFields.value = "newUser";
+		theData.Add (newFields);
 
-		aa = new objectFields ();
-		aa.name = "email";
-		aa.value = signupEmail.value;
-		theData.Add (aa);
+		newFields = new objectFields ();
+		newFields.name = "email";
+		newFields.value = signupEmail.value;
+		theData.Add (newFields);
 
-		aa = new objectFields ();
-		aa.name = "fullName";
-		aa.value = signupFullName.value;
-		theData.Add (aa);
+		newFields = new objectFields ();
+		newFields.name = "fullName";
+		newFields.value = signupFullName.value;
+		theData.Add (newFields);
 
-		aa = new objectFields ();
-		aa.name = "password";
-		aa.value = signupPass.value;
-		theData.Add (aa);
+		newFields = new objectFields ();
+		newFields.name = "password";
+		newFields.value = signupPass.value;
+		theData.Add (newFields);
 
-		aa = new objectFields ();
-		aa.name = "phone";
-		aa.value = signupPhoneNumber.value;
-		theData.Add (aa);
+		newFields = new objectFields ();
+		newFields.name = "phone";
+		newFields.value = signupPhoneNumber.value;
+		theData.Add (newFields);
 
 		ServerObject.onFail = userFail; 
 		ServerObject.onSuccess = userLoadSuccess;
@@ -240,9 +240,9 @@ public class loginScreen : MonoBehaviour {
 
 	public void userFail(string dataFromServer)
 	{
-		baseReturnObject bb = Newtonsoft.Json.JsonConvert.DeserializeObject<baseReturnObject>(dataFromServer);
+		baseReturnObject theError = Newtonsoft.Json.JsonConvert.DeserializeObject<baseReturnObject>(dataFromServer);
 
-		showErrorMessage (bb.message);
+		showErrorMessage (theError.message);
 
 		waitingScreen.SetActive (false);
 	}
@@ -258,15 +258,15 @@ public class loginScreen : MonoBehaviour {
 	{
 		waitingScreen.SetActive (false);
 
-		baseReturnPlayerObject bb = Newtonsoft.Json.JsonConvert.DeserializeObject<baseReturnPlayerObject>(dataFromServer);
+		baseReturnPlayerObject postObject = Newtonsoft.Json.JsonConvert.DeserializeObject<baseReturnPlayerObject>(dataFromServer);
 
 		PlayerPrefs.SetString("user", dataFromServer);
 		PlayerPrefs.Save ();
 
 		//save for data sync
-		GameObject.Find ("CODE").transform.GetComponent<coreLogic>().theUser = bb.user;
+		GameObject.Find ("CODE").transform.GetComponent<coreLogic>().theUser = postObject.user;
 
-		if (bb.user.image == string.Empty || bb.user.image == null) 
+		if (postObject.user.image == string.Empty || postObject.user.image == null) 
 		{
 			newUserWindow.SetActive (false);
 			welcomeImage.SetActive (true);
@@ -324,15 +324,15 @@ public class loginScreen : MonoBehaviour {
 
 		List<objectFields> theData = new List<objectFields>();
 
-		objectFields aa = new objectFields ();
-		aa.name = "action";
-		aa.value = "requestPasswordReset";
-		theData.Add (aa);
+		objectFields newFields = new objectFields ();
+		newFields.name = "action";
+		newFields.value = "requestPasswordReset";
+		theData.Add (newFields);
 
-		aa = new objectFields ();
-		aa.name = "email";
-		aa.value = resetEmail.value;
-		theData.Add (aa);
+		newFields = new objectFields ();
+		newFields.name = "email";
+		newFields.value = resetEmail.value;
+		theData.Add (newFields);
 
 		ServerObject.onFail = userFail; 
 		ServerObject.onSuccess = resetuserLoadSuccess;
@@ -347,8 +347,8 @@ public class loginScreen : MonoBehaviour {
 		loginOptions.SetActive (true);
 		resetWindow.SetActive (false);
 
-		baseReturnObject bb = Newtonsoft.Json.JsonConvert.DeserializeObject<baseReturnObject>(dataFromServer);
+		baseReturnObject postObject = Newtonsoft.Json.JsonConvert.DeserializeObject<baseReturnObject>(dataFromServer);
 
-		showErrorMessage (bb.message);
+		showErrorMessage (postObject.message);
 	}
 }
