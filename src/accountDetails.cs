@@ -251,7 +251,7 @@ public class accountDetails : MonoBehaviour {
 		// Vertical cursor in local units, moving downward. A section title takes 100 above plus
 		// 105 below, and each row takes 135. For example, one friend request and one friend end at
 		// 521-100-105-135-100-105-135 = 59.
-		int theCheck = 521;
+		int yPosition = 521;
 
 		GameObject holder;
 		// Destroy removes the old rows only at the end of the frame, so for that frame the old and
@@ -267,18 +267,18 @@ public class accountDetails : MonoBehaviour {
 		if (theParent.theUser.linkedFamily != null) {
 			holder = Instantiate (topTitleFriend, new Vector3 (0, 0, 0), new Quaternion (0, 0, 0, 0)) as GameObject;
 			holder.transform.parent = friendsScreen.transform;
-			holder.transform.localPosition = new Vector3 (-294, theCheck, 0);
+			holder.transform.localPosition = new Vector3 (-294, yPosition, 0);
 			holder.transform.localScale = new Vector3 (1, 1, 1);
 			holder.transform.GetComponent<UILabel> ().text = "Linked Family Account(s)";
 			// The cursor moves down for the family title only when there are family rows; an empty
 			// family list leaves the next section's gap at the title's own height.
 			if (theParent.theUser.linkedFamily.Count > 0) {
 				nofriends = false;
-				theCheck -= 105;
+				yPosition -= 105;
 				foreach( friendObject f in theParent.theUser.linkedFamily){
 					holder = Instantiate (theFriendPrefab, new Vector3 (0, 0, 0), new Quaternion (0, 0, 0, 0)) as GameObject;
 					holder.transform.parent = friendsScreen.transform;
-					holder.transform.localPosition = new Vector3 (-252, theCheck,0);
+					holder.transform.localPosition = new Vector3 (-252, yPosition,0);
 					holder.transform.localScale = new Vector3 (1, 1, 1);
 					holder.transform.FindChild ("USERNAME").transform.GetComponent<UILabel>().text = f.fullName;
 					holder.transform.FindChild ("email Address").transform.GetComponent<UILabel>().text = f.email;
@@ -295,23 +295,23 @@ public class accountDetails : MonoBehaviour {
 					holder.transform.GetComponent<friendContainerScript>().accountability.gameObject.SetActive(true);
 					holder.transform.GetComponent<friendContainerScript>().accountability.value = true;
 					holder.transform.GetComponent<friendContainerScript>().accountability.enabled = false;//user cant change it
-					theCheck-=135;
+					yPosition-=135;
 				}
 			}
 		}
 		if (theParent.theUser.friendRequest != null && theParent.theUser.friendRequest.Count > 0) {
 			nofriends = false;
-			theCheck-=100;
+			yPosition-=100;
 			holder = Instantiate (topTitleFriend, new Vector3 (0, 0, 0), new Quaternion (0, 0, 0, 0)) as GameObject;
 			holder.transform.parent = friendsScreen.transform;
-			holder.transform.localPosition = new Vector3 (-294, theCheck, 0);
+			holder.transform.localPosition = new Vector3 (-294, yPosition, 0);
 			holder.transform.localScale = new Vector3 (1, 1, 1);
 			holder.transform.GetComponent<UILabel> ().text = "Pending Friend Request(s)";
-			theCheck-=105;
+			yPosition-=105;
 			foreach( friendObject f in theParent.theUser.friendRequest){
 				holder = Instantiate (theFriendPrefab, new Vector3 (0, 0, 0), new Quaternion (0, 0, 0, 0)) as GameObject;
 				holder.transform.parent = friendsScreen.transform;
-				holder.transform.localPosition = new Vector3 (-252, theCheck,0);
+				holder.transform.localPosition = new Vector3 (-252, yPosition,0);
 				holder.transform.localScale = new Vector3 (1, 1, 1);
 				holder.transform.FindChild ("USERNAME").transform.GetComponent<UILabel>().text = f.fullName;
 				holder.transform.FindChild ("email Address").transform.GetComponent<UILabel>().text = f.email;
@@ -341,23 +341,23 @@ public class accountDetails : MonoBehaviour {
 				EventDelegate.Set(holder.transform.GetComponent<friendContainerScript>().addButton.transform.GetComponent<UIButton>().onClick, delegate {
 					acceptFriend(rowHolder.transform.GetComponent<generic>().intValue);
 				});
-				theCheck-=135;
+				yPosition-=135;
 			}
 		}
 		//friends
 		if (theParent.theUser.friends != null && theParent.theUser.friends.Count > 0) {
 			nofriends = false;
-			theCheck-=100;
+			yPosition-=100;
 			holder = Instantiate (topTitleFriend, new Vector3 (0, 0, 0), new Quaternion (0, 0, 0, 0)) as GameObject;
 			holder.transform.parent = friendsScreen.transform;
-			holder.transform.localPosition = new Vector3 (-294, theCheck, 0);
+			holder.transform.localPosition = new Vector3 (-294, yPosition, 0);
 			holder.transform.localScale = new Vector3 (1, 1, 1);
 			holder.transform.GetComponent<UILabel> ().text = "Friend(s)";
-			theCheck-=105;
+			yPosition-=105;
 			foreach( friendObject f in theParent.theUser.friends){
 				holder = Instantiate (theFriendPrefab, new Vector3 (0, 0, 0), new Quaternion (0, 0, 0, 0)) as GameObject;
 				holder.transform.parent = friendsScreen.transform;
-				holder.transform.localPosition = new Vector3 (-252, theCheck,0);
+				holder.transform.localPosition = new Vector3 (-252, yPosition,0);
 				holder.transform.localScale = new Vector3 (1, 1, 1);
 				holder.transform.FindChild ("USERNAME").transform.GetComponent<UILabel>().text = f.fullName;
 				holder.transform.FindChild ("email Address").transform.GetComponent<UILabel>().text = f.email;
@@ -384,25 +384,25 @@ public class accountDetails : MonoBehaviour {
 				EventDelegate.Set(holder.transform.GetComponent<friendContainerScript>().accountability.gameObject.transform.GetComponent<UIButton>().onClick, delegate {
 					toggleAccountability(rowHolder.transform.GetComponent<friendContainerScript>().accountability,rowHolder.transform.GetComponent<generic>().intValue);
 				});
-				theCheck-=135;
+				yPosition-=135;
 			}
 		}
 		//accetpance pending
 		if (theParent.theUser.invited != null) {
 			holder = Instantiate (topTitleFriend, new Vector3 (0, 0, 0), new Quaternion (0, 0, 0, 0)) as GameObject;
 			holder.transform.parent = friendsScreen.transform;
-			holder.transform.localPosition = new Vector3 (-294, theCheck, 0);
+			holder.transform.localPosition = new Vector3 (-294, yPosition, 0);
 			holder.transform.localScale = new Vector3 (1, 1, 1);
 			holder.transform.GetComponent<UILabel> ().text = "Acceptance Pending";
 			if (theParent.theUser.invited.Count > 0) {
 				// An empty invited list still gets its title, but does not hide the no-friends
 				// banner.
 				nofriends = false;//no count no friends!
-				theCheck-=105;
+				yPosition-=105;
 				foreach( invitedPerson f in theParent.theUser.invited){
 					holder = Instantiate (theFriendPrefab, new Vector3 (0, 0, 0), new Quaternion (0, 0, 0, 0)) as GameObject;
 					holder.transform.parent = friendsScreen.transform;
-					holder.transform.localPosition = new Vector3 (-252, theCheck,0);
+					holder.transform.localPosition = new Vector3 (-252, yPosition,0);
 					holder.transform.localScale = new Vector3 (1, 1, 1);
 					holder.transform.FindChild ("USERNAME").transform.GetComponent<UILabel>().text = f.fullName;
 					holder.transform.FindChild ("email Address").transform.GetComponent<UILabel>().text = f.emailAddress;
@@ -413,7 +413,7 @@ public class accountDetails : MonoBehaviour {
 					holder.transform.GetComponent<friendContainerScript>().accountability.gameObject.SetActive(false);
 					holder.transform.GetComponent<friendContainerScript>().accountability.value = false;
 					holder.transform.GetComponent<friendContainerScript>().accountability.enabled = false;
-					theCheck-=135;
+					yPosition-=135;
 				}
 			}
 		}
@@ -628,13 +628,13 @@ public class accountDetails : MonoBehaviour {
 		foreach (Transform child in scrollerViewContacts.gameObject.transform) {
 			GameObject.Destroy (child.gameObject);
 		}
-		int theCheck = 343;
+		int yPosition = 343;
 		if (m_contactsInfo != null) {
 			int i = 0;
 			foreach( AddressBookContact person in m_contactsInfo){
 				GameObject holder = Instantiate (addressContactPrefab, new Vector3 (0, 0, 0), new Quaternion (0, 0, 0, 0)) as GameObject;
 				holder.transform.parent = scrollerViewContacts.gameObject.transform;
-				holder.transform.localPosition = new Vector3 (-287, theCheck,0);
+				holder.transform.localPosition = new Vector3 (-287, yPosition,0);
 				holder.transform.localScale = new Vector3 (1, 1, 1);
 				holder.transform.FindChild ("fullName").transform.GetComponent<UILabel>().text = person.FirstName +" " + person.LastName;
 				holder.transform.FindChild ("OKBUTTON").gameObject.SetActive(true);
@@ -661,7 +661,7 @@ public class accountDetails : MonoBehaviour {
 				EventDelegate.Set(holder.transform.FindChild ("OKBUTTON").transform.GetComponent<UIButton>().onClick, delegate {
 					addNewFriendContact(holder.transform.GetComponent<generic>().intValue,holder.transform.GetComponent<generic>().theGameObject);
 				});
-				theCheck-=115;
+				yPosition-=115;
 				i+=1;
 			}
 		} else {

@@ -272,22 +272,22 @@ public class contestDetails : MonoBehaviour {
 		foreach (Transform child in this.ContestScroller.transform) {
 			GameObject.Destroy (child.gameObject);
 		}
-		// ind is the running y position of the next row. A title takes 134 and a contest row takes
-		// 180, so the first active row sits at 184 and the second at 4.
-		int ind = 318;
+		// yPosition is the running position of the next row. A title takes 134 and a contest row
+		// takes 180, so the first active row sits at 184 and the second at 4.
+		int yPosition = 318;
 		if (this.theParent.theUser.activeContest != null) {
 			GameObject holderTitle = Instantiate (this.titleObject, new Vector3 (0, 0, 0), new Quaternion (0, 0, 0, 0)) as GameObject;
 			holderTitle.transform.parent = this.ContestScroller.transform;
-			holderTitle.transform.localPosition = new Vector3 (-294, ind, 0);
+			holderTitle.transform.localPosition = new Vector3 (-294, yPosition, 0);
 			holderTitle.transform.localScale = new Vector3 (1, 1, 1);
 			holderTitle.transform.GetComponent<UILabel>().text = "Active Contest(s)";
-			ind -= 134;
+			yPosition -= 134;
 			if(this.theParent.theUser.activeContest.Count > 0){
 				int intCount = 0;
 				foreach(contestObject cont in this.theParent.theUser.activeContest){
 					GameObject holder = Instantiate (this.contestListObject, new Vector3 (0, 0, 0), new Quaternion (0, 0, 0, 0)) as GameObject;
 					holder.transform.parent = this.ContestScroller.transform;
-					holder.transform.localPosition = new Vector3 (0, ind, 0);
+					holder.transform.localPosition = new Vector3 (0, yPosition, 0);
 					holder.transform.localScale = new Vector3 (1, 1, 1);
 					holder.transform.FindChild ("USERNAME").transform.GetComponent<UILabel> ().text = cont.theOwner.fullName;
 					holder.transform.FindChild ("details").transform.GetComponent<UILabel> ().text = cont.description;
@@ -344,7 +344,7 @@ public class contestDetails : MonoBehaviour {
 					EventDelegate.Set (holder.transform.GetComponent<UIButton> ().onClick, () => {
 						this.viewActiveContest(holder.transform.GetComponent<generic>().intValue, false);						
 					});
-					ind-=180;
+					yPosition-=180;
 					intCount++;
 				}				
 			}
@@ -353,15 +353,15 @@ public class contestDetails : MonoBehaviour {
 			if(this.theParent.theUser.historyContest.Count > 0){
 				GameObject holder2Title = Instantiate (this.titleObject, new Vector3 (0, 0, 0), new Quaternion (0, 0, 0, 0)) as GameObject;
 				holder2Title.transform.parent = this.ContestScroller.transform;
-				holder2Title.transform.localPosition = new Vector3 (-294, ind, 0);
+				holder2Title.transform.localPosition = new Vector3 (-294, yPosition, 0);
 				holder2Title.transform.localScale = new Vector3 (1, 1, 1);
 				holder2Title.transform.GetComponent<UILabel>().text = "Past Contest(s)";
-				ind -=134;
+				yPosition -=134;
 				int intCount = 0;
 				foreach(contestObject cont in this.theParent.theUser.historyContest){
 					GameObject holder = Instantiate (this.contestListObject, new Vector3 (0, 0, 0), new Quaternion (0, 0, 0, 0)) as GameObject;
 					holder.transform.parent = this.ContestScroller.transform;
-					holder.transform.localPosition = new Vector3 (0, ind, 0);
+					holder.transform.localPosition = new Vector3 (0, yPosition, 0);
 					holder.transform.localScale = new Vector3 (1, 1, 1);
 					holder.transform.FindChild ("USERNAME").transform.GetComponent<UILabel> ().text = cont.theOwner.fullName;
 					holder.transform.FindChild ("details").transform.GetComponent<UILabel> ().text = cont.description;
@@ -410,10 +410,10 @@ public class contestDetails : MonoBehaviour {
 						// index.
 						this.viewActiveContest(holder.transform.GetComponent<generic>().intValue, true);						
 					});
-					ind-=180;
+					yPosition-=180;
 					intCount++;
 				}
-				ind-=75;
+				yPosition-=75;
 			}
 		}
 
